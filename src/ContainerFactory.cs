@@ -625,7 +625,7 @@ namespace Telranor.Forms
 			System.Windows.Controls.Image image = new System.Windows.Controls.Image();
 			// The builder and viewer are separate assemblies, so the pack URI must name the one
 			// that holds the placeholder image.
-			if (Settings.Mode == Settings.Modes.Builder)
+			if (Settings.Mode == ApplicationModes.DesignTime)
 			{
 				image.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/FormBuilder;component/Resources/Images/image_placeholder_128x128_96dpi.png", UriKind.Relative));
 			}

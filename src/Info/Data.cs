@@ -106,8 +106,8 @@ namespace Telranor.Forms.Info {
         }
 
         private int GetTemplateRevision(XmlNode node) {
-            // A missing revision falls back to Sdk.Defaults.TEMPLATE_REVISION.
-            return _xmlReader.GetAttribute(node, "TemplateRevision", Sdk.Defaults.TEMPLATE_REVISION);
+            // A missing revision falls back to Defaults.TEMPLATE_REVISION.
+            return _xmlReader.GetAttribute(node, "TemplateRevision", Defaults.TEMPLATE_REVISION);
         }
 
         private int GetTemplateRevision(FormControl form) {

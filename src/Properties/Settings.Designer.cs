@@ -12,5 +12,30 @@ namespace Telranor.Forms.Properties {
                 return defaultInstance;
             }
         }
+
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("True")]
+        public bool EnableUpdates {
+            get {
+                return ((bool)(this["EnableUpdates"]));
+            }
+            set {
+                this["EnableUpdates"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string PictureDirectory {
+            get {
+                return ((string)(this["PictureDirectory"]));
+            }
+            set {
+                this["PictureDirectory"] = value;
+            }
+        }
     }
 }

@@ -25,6 +25,9 @@ namespace Telranor.Forms
 		// Clicks this close to the box still hit it, so a line 0 high can be picked.
 		private const double HIT_MARGIN = 3;
 
+		// The widest gap between a control and the label that belongs to it.
+		private const double LABEL_GAP = 12;
+
 		private readonly FormControl _formControl;
 
 		private Types _type = Types.Undefined;
@@ -329,11 +332,21 @@ namespace Telranor.Forms
 		}
 
 		/// <summary>
-		/// The name of the label that belongs to this control.
+		/// The name of the label that sits just left of this control or just above it, as a
+		/// container group places it. Off the form, the name last set.
 		/// </summary>
 		public string LabelName
 		{
-			get { return _labelName; }
+			get
+			{
+				if (_formControl == null || Parent == null || _type == Types.Label)
+				{
+					return _labelName;
+				}
+				ContainerControl label = _formControl.Containers.FirstOrDefault(c => c.Type == Types.Label && IsJustLeftOf(c.BoundingRect, BoundingRect))
+					?? _formControl.Containers.FirstOrDefault(c => c.Type == Types.Label && IsJustAbove(c.BoundingRect, BoundingRect));
+				return label?.FieldName ?? "";
+			}
 			set
 			{
 				_labelName = value;
@@ -738,6 +751,17 @@ namespace Telranor.Forms
 			return rect.Contains(hitTestParameters.HitPoint) ? new PointHitTestResult(this, hitTestParameters.HitPoint) : null;
 		}
 
+		// A group places a control 6 pixels right of its label, or its items right below it.
+		private static bool IsJustLeftOf(Rect label, Rect control)
+		{
+			return label.Right <= control.Left && control.Left - label.Right <= LABEL_GAP && label.Top < control.Bottom && control.Top < label.Bottom;
+		}
+
+		private static bool IsJustAbove(Rect label, Rect control)
+		{
+			return label.Bottom <= control.Top && control.Top - label.Bottom <= LABEL_GAP && label.Left < control.Right && control.Left < label.Right;
+		}
+
 		private void ContainerControl_SizeChanged(object sender, SizeChangedEventArgs e)
 		{
 			SetLineSlope(_lineSlope);
@@ -878,26 +902,6 @@ namespace Telranor.Forms
 		#endregion Modes
 
 		#region Events
-
-		/// <summary>
-		/// Tells the form while a combo box list is open. The handlers are taken off first, since
-		/// Loaded comes again each time the container is put back on the page.
-		/// </summary>
-		private void ContainerControl_Loaded(object sender, RoutedEventArgs e)
-		{
-			if (_formControl != null && Element is ComboBox comboBox)
-			{
-				comboBox.DropDownOpened -= comboBox_DropDownChanged;
-				comboBox.DropDownClosed -= comboBox_DropDownChanged;
-				comboBox.DropDownOpened += comboBox_DropDownChanged;
-				comboBox.DropDownClosed += comboBox_DropDownChanged;
-			}
-		}
-
-		private void comboBox_DropDownChanged(object sender, EventArgs e)
-		{
-			_formControl.IsAnyDropDownOpened = ((ComboBox)sender).IsDropDownOpen;
-		}
 
 		private void ContainerControl_IsMouseCapturedChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{

@@ -13,6 +13,12 @@ namespace Telranor.Forms
             ShutdownMode = ShutdownMode.OnMainWindowClose;
             // Settings load before StartupUri creates the main window, which may rely on them.
             Settings.Initialize();
+            // The hand cursors are loaded before the main window draws its first container.
+            CursorHelper.Initialize();
+            if (Settings.EnableUpdates)
+            {
+                new Update.Manager().Initialize();
+            }
         }
     }
 }

@@ -1,0 +1,313 @@
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using Telranor.Forms.KeyValuePairViewer;
+
+namespace Telranor.Forms
+{
+	/// <summary>
+	/// The start window: the palette, the form and the property panel, joined together, with the
+	/// menu commands that a user reaches.
+	/// </summary>
+	public partial class MainBuilderWindow : Window
+	{
+		private const string TITLE = "Form Builder";
+
+		private bool _isKeyboardDragging;
+		private bool _isKeyboardResizing;
+
+		public MainBuilderWindow()
+		{
+			InitializeComponent();
+
+			_formControl.OnPreviewSelectionStateChanged += _propertyControl.OnPreviewSelectionStateChanged;
+			_formControl.OnSelectionStateChanged += _propertyControl.OnSelectionStateChanged;
+			_formControl.OnDeletedContainer += _propertyControl.OnDeletedContainer;
+			_formControl.OnDraggedContainer += _propertyControl.OnDraggedContainer;
+			_formControl.OnResizedContainer += _propertyControl.OnResizedContainer;
+			_formControl.OnFormIsDirty += _formControl_OnFormIsDirty;
+
+			_propertyControl.OnAddUndoCommand += command => _formControl._undoManager.AddCommand(command);
+			_propertyControl.OnApplyNameProperty += _propertyControl_OnApplyNameProperty;
+			_propertyControl.OnHorizontalTextAlignmentChanged += _propertyControl_OnHorizontalTextAlignmentChanged;
+			_propertyControl.OnVerticalTextAlignmentChanged += _propertyControl_OnVerticalTextAlignmentChanged;
+
+			// The grid size comes before anything snaps to it.
+			_formControl.SetGridSize(new Size(8, 8));
+			_formControl.ShowGrid(_showGridMenuItem.IsChecked);
+			_formControl.SnapToGrid(_snapToGridMenuItem.IsChecked);
+			_formControl.AddPage();
+			_formControl._undoManager.Reset();
+			_formControl_OnFormIsDirty(false);
+		}
+
+		#region Joins
+
+		private void _formControl_OnFormIsDirty(bool isDirty)
+		{
+			Title = TITLE + (isDirty ? " *" : "");
+		}
+
+		private void _propertyControl_OnApplyNameProperty(ContainerControl container, string name)
+		{
+			if (name != container.FieldName)
+			{
+				container.FieldName = _formControl.GetUniqueContainerName(name);
+			}
+		}
+
+		private void _propertyControl_OnHorizontalTextAlignmentChanged(HorizontalAlignment alignment)
+		{
+			foreach (RadioButton button in new[] { _alignLeftButton, _alignCenterButton, _alignRightButton })
+			{
+				button.IsChecked = (HorizontalAlignment)button.Tag == alignment;
+			}
+		}
+
+		private void _propertyControl_OnVerticalTextAlignmentChanged(VerticalAlignment alignment)
+		{
+			foreach (RadioButton button in new[] { _alignTopButton, _alignMiddleButton, _alignBottomButton })
+			{
+				button.IsChecked = (VerticalAlignment)button.Tag == alignment;
+			}
+		}
+
+		private void _horizontalAlignmentButton_Click(object sender, RoutedEventArgs e)
+		{
+			_propertyControl.AlignText((HorizontalAlignment)((FrameworkElement)sender).Tag);
+		}
+
+		private void _verticalAlignmentButton_Click(object sender, RoutedEventArgs e)
+		{
+			_propertyControl.AlignText((VerticalAlignment)((FrameworkElement)sender).Tag);
+		}
+
+		#endregion Joins
+
+		#region Edit
+
+		private void Undo_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+		{
+			e.CanExecute = _formControl._undoManager.IsUndoAvailable();
+		}
+
+		private void Undo_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			_formControl._undoManager.Undo();
+		}
+
+		private void Redo_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+		{
+			e.CanExecute = _formControl._undoManager.IsRedoAvailable();
+		}
+
+		private void Redo_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			_formControl._undoManager.Redo();
+		}
+
+		private void Copy_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			_formControl.Copy();
+		}
+
+		private void Paste_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			_formControl.Paste();
+		}
+
+		private void Delete_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			_formControl.DeleteSelectedContainers();
+		}
+
+		private void SelectAll_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			_formControl.SelectAllContainers();
+		}
+
+		#endregion Edit
+
+		#region Arrange
+
+		/// <summary>
+		/// With Ctrl held, FormControl aligns to the grid instead.
+		/// </summary>
+		private void _alignMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			_formControl.Align((Alignments)((MenuItem)sender).Tag);
+		}
+
+		private void _distributeHorizontallyMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			_formControl.DistributeCentersHorizontally();
+		}
+
+		private void _distributeVerticallyMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			_formControl.DistributeCentersVertically();
+		}
+
+		private void _bringToFrontMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			_formControl.BringSelectedContainersToFront();
+		}
+
+		private void _sendToBackMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			_formControl.SendSelectedContainersToBack();
+		}
+
+		#endregion Arrange
+
+		#region Page
+
+		private void _addPageMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			_formControl.AddPage();
+		}
+
+		private void _deletePageMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			SelectPageToDeleteWindow window = new SelectPageToDeleteWindow { Owner = this, PageCount = _formControl.Pages.Count };
+			if (window.ShowDialog() == true)
+			{
+				_formControl.DeletePage(window.PageToDeleteIndex);
+			}
+		}
+
+		#endregion Page
+
+		#region View
+
+		private void _showGridMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			_formControl.ShowGrid(_showGridMenuItem.IsChecked);
+		}
+
+		private void _snapToGridMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			_formControl.SnapToGrid(_snapToGridMenuItem.IsChecked);
+		}
+
+		private void _keyValuePairsMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			new KeyValuePairViewerWindow(_formControl.Containers) { Owner = this }.ShowDialog();
+		}
+
+		#endregion View
+
+		#region Tools
+
+		private void _tabOrderMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			new TabOrderWindow(_formControl.Containers) { Owner = this }.ShowDialog();
+		}
+
+		private void _formPropertiesMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			FormPropertiesWindow window = new FormPropertiesWindow { Owner = this, FormName = _formControl.GetFormName() };
+			if (window.ShowDialog() == true)
+			{
+				_formControl.SetFormName(window.FormName);
+			}
+		}
+
+		private void _settingsMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			new SettingsWindow { Owner = this }.ShowDialog();
+		}
+
+		#endregion Tools
+
+		#region Keyboard
+
+		/// <summary>
+		/// The arrow keys move the selection by one pixel, and with Shift resize the primary
+		/// selection. Keys typed into the property panel stay there.
+		/// </summary>
+		private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
+		{
+			Vector offset = ArrowKeyOffset(e.Key);
+			if (offset.Length == 0 || _propertyControl.IsKeyboardFocusWithin || Keyboard.FocusedElement is TextBoxBase || !_formControl.SelectedContainers.Any())
+			{
+				return;
+			}
+
+			if ((Keyboard.Modifiers & ModifierKeys.Shift) != 0)
+			{
+				if (!_isKeyboardResizing)
+				{
+					_isKeyboardResizing = true;
+					_formControl.StartKeyboardResizing();
+				}
+				_formControl.KeyboardResize(ArrowKeyDirection(e.Key), (int)(offset.X + offset.Y));
+			}
+			else
+			{
+				// A held key repeats; the whole move is one undo step.
+				if (!_isKeyboardDragging)
+				{
+					_isKeyboardDragging = true;
+					_formControl.StartKeyboardDragging();
+				}
+				_formControl.DragSelectedContainers(offset);
+			}
+			e.Handled = true;
+		}
+
+		private void Window_PreviewKeyUp(object sender, KeyEventArgs e)
+		{
+			if (ArrowKeyOffset(e.Key).Length == 0)
+			{
+				return;
+			}
+			if (_isKeyboardDragging)
+			{
+				_isKeyboardDragging = false;
+				_formControl.StopKeyboardDragging();
+			}
+			if (_isKeyboardResizing)
+			{
+				_isKeyboardResizing = false;
+				_formControl.StopKeyboardResizing();
+			}
+		}
+
+		private static Vector ArrowKeyOffset(Key key)
+		{
+			switch (key)
+			{
+				case Key.Left:
+					return new Vector(-1, 0);
+				case Key.Right:
+					return new Vector(1, 0);
+				case Key.Up:
+					return new Vector(0, -1);
+				case Key.Down:
+					return new Vector(0, 1);
+				default:
+					return new Vector(0, 0);
+			}
+		}
+
+		private static Directions ArrowKeyDirection(Key key)
+		{
+			switch (key)
+			{
+				case Key.Left:
+					return Directions.Left;
+				case Key.Up:
+					return Directions.Up;
+				case Key.Right:
+					return Directions.Right;
+				default:
+					return Directions.Down;
+			}
+		}
+
+		#endregion Keyboard
+	}
+}

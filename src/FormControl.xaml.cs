@@ -236,7 +236,7 @@ namespace Telranor.Forms
 
 			// Pages at and after the insert point move down one stride, together with their
 			// containers, before the new page takes that slot.
-			for (int i = pageIndex; i < _pages.Count; i++)
+			for (int i = _pages.Count - 1; i >= pageIndex; i--)
 			{
 				ShiftPageDown(_pages[i]);
 			}
@@ -452,6 +452,7 @@ namespace Telranor.Forms
 			}
 
 			_undoManager.AddCommand(_batchInsertCommand);
+			_batchInsertCommand = null;
 		}
 
 		private void AssignUniqueName(ContainerControl container, ContainerGroup group)
@@ -1059,7 +1060,7 @@ namespace Telranor.Forms
 		/// </summary>
 		private void PromoteSecondarySelectionToPrimaryIfNecessary()
 		{
-			if (_primarySelectedContainer != null)
+			if (_primarySelectedContainer != null && _primarySelectedContainer.Parent == _canvas)
 			{
 				return;
 			}
@@ -1222,14 +1223,8 @@ namespace Telranor.Forms
 				Vector mouseVector = _currentMousePosition - _dragStartMousePosition;
 				_dragSelectionRectangle.Width = Math.Abs(mouseVector.X);
 				_dragSelectionRectangle.Height = Math.Abs(mouseVector.Y);
-				if (mouseVector.X < 0)
-				{
-					Canvas.SetLeft(_dragSelectionRectangle, _dragStartMousePosition.X + mouseVector.X);
-				}
-				if (mouseVector.Y < 0)
-				{
-					Canvas.SetTop(_dragSelectionRectangle, _dragStartMousePosition.Y + mouseVector.Y);
-				}
+				Canvas.SetLeft(_dragSelectionRectangle, _dragStartMousePosition.X + Math.Min(mouseVector.X, 0));
+				Canvas.SetTop(_dragSelectionRectangle, _dragStartMousePosition.Y + Math.Min(mouseVector.Y, 0));
 			}
 		}
 
@@ -1551,6 +1546,7 @@ namespace Telranor.Forms
 		public void StartKeyboardResizing()
 		{
 			_isKeyboardResizing = true;
+			_undoInitialLineSlope = _primarySelectedContainer.LineSlope;
 			_undoResizeTopLeftOffset.X = _undoResizeTopLeftOffset.Y = 0;
 			_undoResizeBottomRightOffset.X = _undoResizeBottomRightOffset.Y = 0;
 		}
@@ -1658,7 +1654,7 @@ namespace Telranor.Forms
 			{
 				bool isHorizontalFlip = false;
 				bool isVerticalFlip = false;
-				LineSlopes lineSlope = LineSlopes.Falling;
+				LineSlopes lineSlope = container.LineSlope;
 
 				if (thumbLocation == ThumbLocations.TopLeft)
 				{
@@ -1755,6 +1751,7 @@ namespace Telranor.Forms
 			if (thumbLocation == ThumbLocations.Left)
 			{
 				newLeft = snapPoint.X;
+				newLeft = Math.Min(newLeft, left + width - minWidth);
 				newWidth = width + (left - newLeft);
 			}
 			else if (thumbLocation == ThumbLocations.TopLeft)
@@ -1773,10 +1770,10 @@ namespace Telranor.Forms
 				{
 					// maintain aspect
 					double newHeight2 = height * (newWidth / width);
-					Point point2 = new Point(newLeft + newWidth, newTop + newHeight2);
+					Point point2 = new Point(newLeft, top + height - newHeight2);
 
 					double newWidth3 = width * (newHeight / height);
-					Point point3 = new Point(newLeft + newWidth3, newTop + newHeight);
+					Point point3 = new Point(left + width - newWidth3, newTop);
 
 					Vector vector2 = desiredThumbPosition - point2;
 					Vector vector3 = desiredThumbPosition - point3;
@@ -1812,10 +1809,10 @@ namespace Telranor.Forms
 				{
 					// maintain aspect
 					double newHeight2 = height * (newWidth / width);
-					Point point2 = new Point(newLeft + newWidth, newTop + newHeight2);
+					Point point2 = new Point(newLeft + newWidth, top + height - newHeight2);
 
 					double newWidth3 = width * (newHeight / height);
-					Point point3 = new Point(newLeft + newWidth3, newTop + newHeight);
+					Point point3 = new Point(newLeft + newWidth3, newTop);
 
 					Vector vector2 = desiredThumbPosition - point2;
 					Vector vector3 = desiredThumbPosition - point3;

@@ -231,7 +231,7 @@ namespace Telranor.Forms
 		private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
 		{
 			Vector offset = ArrowKeyOffset(e.Key);
-			if (offset.Length == 0 || _propertyControl.IsKeyboardFocusWithin || Keyboard.FocusedElement is TextBoxBase || !_formControl.SelectedContainers.Any())
+			if (offset.Length == 0 || _propertyControl.IsKeyboardFocusWithin || Keyboard.FocusedElement is TextBoxBase || !_formControl.SelectedContainers.Any(c => c.IsPrimarySelected))
 			{
 				return;
 			}

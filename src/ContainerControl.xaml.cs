@@ -393,16 +393,21 @@ namespace Telranor.Forms
 		}
 
 		/// <summary>
-		/// A rectangle's fill; for other types the background behind the element.
+		/// A rectangle's fill, a text box's or list's own background, and for a label, check box
+		/// or radio button the background behind it.
 		/// </summary>
 		public Color BackgroundColor
 		{
-			get { return Conversion.BrushToColor(Element is Rectangle rectangle ? rectangle.Fill : _contentBorder.Background); }
+			get { return Conversion.BrushToColor(Element is Rectangle rectangle ? rectangle.Fill : (Element as Control)?.Background ?? _contentBorder.Background); }
 			set
 			{
 				if (Element is Rectangle rectangle)
 				{
 					rectangle.Fill = Conversion.ColorToBrush(value);
+				}
+				else if (Element is Control control && !(Element is ToggleButton))
+				{
+					control.Background = Conversion.ColorToBrush(value);
 				}
 				else
 				{

@@ -29,7 +29,7 @@ namespace Telranor.Forms
 			_formControl.OnResizedContainer += _propertyControl.OnResizedContainer;
 			_formControl.OnFormIsDirty += _formControl_OnFormIsDirty;
 
-			_propertyControl.OnAddUndoCommand += command => _formControl._undoManager.AddCommand(command);
+			_propertyControl.OnAddUndoCommand += _propertyControl_OnAddUndoCommand;
 			_propertyControl.OnApplyNameProperty += _propertyControl_OnApplyNameProperty;
 			_propertyControl.OnHorizontalTextAlignmentChanged += _propertyControl_OnHorizontalTextAlignmentChanged;
 			_propertyControl.OnVerticalTextAlignmentChanged += _propertyControl_OnVerticalTextAlignmentChanged;
@@ -48,6 +48,16 @@ namespace Telranor.Forms
 		private void _formControl_OnFormIsDirty(bool isDirty)
 		{
 			Title = TITLE + (isDirty ? " *" : "");
+		}
+
+		/// <summary>
+		/// The panel moves and resizes containers itself and hands on the undo step, so the form
+		/// has changed.
+		/// </summary>
+		private void _propertyControl_OnAddUndoCommand(Undo.ICommand command)
+		{
+			_formControl._undoManager.AddCommand(command);
+			_formControl_OnFormIsDirty(true);
 		}
 
 		private void _propertyControl_OnApplyNameProperty(ContainerControl container, string name)
@@ -96,6 +106,7 @@ namespace Telranor.Forms
 		private void Undo_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			_formControl._undoManager.Undo();
+			_formControl_OnFormIsDirty(true);
 		}
 
 		private void Redo_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -106,6 +117,7 @@ namespace Telranor.Forms
 		private void Redo_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			_formControl._undoManager.Redo();
+			_formControl_OnFormIsDirty(true);
 		}
 
 		private void Copy_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -119,7 +119,8 @@ namespace Xceed.Wpf.Toolkit
 		private static void OnSelectedColorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			ColorPicker picker = (ColorPicker)d;
-			picker.SelectedItem = e.NewValue;
+			// A colour that is not in the list shows no selection.
+			picker.SelectedIndex = picker.Items.IndexOf(e.NewValue);
 			picker.RaiseEvent(new RoutedPropertyChangedEventArgs<Color>((Color)e.OldValue, (Color)e.NewValue, SelectedColorChangedEvent));
 		}
 

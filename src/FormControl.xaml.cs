@@ -148,7 +148,7 @@ namespace Telranor.Forms
 			MenuItem testMenuItem = new MenuItem()
 			{
 				Header = container.FieldName + " (" + container.FieldValues.ListToString("|") + ")",
-				Icon = new Image()
+				Icon = new System.Windows.Controls.Image()
 				{
 					Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/FormBuilder;component\\" + ContainerControl.TypeToFriendlyImage(container.Type))),
 					Height = 24

@@ -1,8 +1,11 @@
+using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using Microsoft.Win32;
 using Telranor.Forms.KeyValuePairViewer;
 
 namespace Telranor.Forms
@@ -14,6 +17,12 @@ namespace Telranor.Forms
 	public partial class MainBuilderWindow : Window
 	{
 		private const string TITLE = "Form Builder";
+		private const string FILE_FILTER = "Form designs (*.xml)|*.xml|All files (*.*)|*.*";
+
+		private static NLog.Logger _logger = NLog.LogManager.GetCurrentClassLogger();
+
+		private string _filePath;
+		private bool _isDirty;
 
 		private bool _isKeyboardDragging;
 		private bool _isKeyboardResizing;
@@ -38,16 +47,18 @@ namespace Telranor.Forms
 			_formControl.SetGridSize(new Size(8, 8));
 			_formControl.ShowGrid(_showGridMenuItem.IsChecked);
 			_formControl.SnapToGrid(_snapToGridMenuItem.IsChecked);
-			_formControl.AddPage();
-			_formControl._undoManager.Reset();
-			_formControl_OnFormIsDirty(false);
+			NewForm();
 		}
 
 		#region Joins
 
+		/// <summary>
+		/// The title names the file, and a star marks unsaved changes.
+		/// </summary>
 		private void _formControl_OnFormIsDirty(bool isDirty)
 		{
-			Title = TITLE + (isDirty ? " *" : "");
+			_isDirty = isDirty;
+			Title = TITLE + " - " + (_filePath == null ? "Untitled" : System.IO.Path.GetFileName(_filePath)) + (isDirty ? " *" : "");
 		}
 
 		/// <summary>
@@ -95,6 +106,133 @@ namespace Telranor.Forms
 		}
 
 		#endregion Joins
+
+		#region File
+
+		/// <summary>
+		/// One blank page and new form attributes, with an empty undo history.
+		/// </summary>
+		private void NewForm()
+		{
+			_formControl.DeleteAllPages();
+			_formControl.AddPage();
+			_formControl.SetFormName(Info.Defaults.FORM_NAME);
+			_formControl.SetTemplateGuid(Guid.NewGuid());
+			_formControl.SetTemplateRevision(Info.Defaults.TEMPLATE_REVISION);
+			_formControl.SetAuthor("");
+			_formControl.SetDateTimeCreated(DateTime.Now);
+			_formControl._undoManager.Reset();
+			_filePath = null;
+			_formControl_OnFormIsDirty(false);
+		}
+
+		/// <summary>
+		/// Asks whether to save unsaved changes first; false when the user cancels.
+		/// </summary>
+		private bool ConfirmSaveChanges()
+		{
+			if (!_isDirty)
+			{
+				return true;
+			}
+			switch (MessageBox.Show(this, "Save changes to the form?", TITLE, MessageBoxButton.YesNoCancel, MessageBoxImage.Question))
+			{
+				case MessageBoxResult.Yes:
+					return Save();
+				case MessageBoxResult.No:
+					return true;
+				default:
+					return false;
+			}
+		}
+
+		private bool Save()
+		{
+			return _filePath == null ? SaveAs() : SaveTo(_filePath);
+		}
+
+		private bool SaveAs()
+		{
+			SaveFileDialog dialog = new SaveFileDialog { Filter = FILE_FILTER, FileName = _formControl.GetFormName() };
+			return dialog.ShowDialog(this) == true && SaveTo(dialog.FileName);
+		}
+
+		/// <summary>
+		/// A save after changes raises the template revision once.
+		/// </summary>
+		private bool SaveTo(string path)
+		{
+			try
+			{
+				if (_isDirty)
+				{
+					_formControl.IncrementTemplateRevision();
+				}
+				Info.Design design = new Info.Design();
+				design.ReadFromControl(_formControl);
+				design.Save(path);
+			}
+			catch (Exception exception)
+			{
+				_logger.Error(exception, "Error saving " + path);
+				MessageBox.Show(this, "The form could not be saved: " + exception.Message, TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
+				return false;
+			}
+			_filePath = path;
+			_formControl_OnFormIsDirty(false);
+			return true;
+		}
+
+		private void New_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			if (ConfirmSaveChanges())
+			{
+				NewForm();
+			}
+		}
+
+		private void Open_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			OpenFileDialog dialog = new OpenFileDialog { Filter = FILE_FILTER };
+			if (!ConfirmSaveChanges() || dialog.ShowDialog(this) != true)
+			{
+				return;
+			}
+			try
+			{
+				Info.Design.Load(dialog.FileName).ApplyToControl(_formControl);
+			}
+			catch (Exception exception)
+			{
+				_logger.Error(exception, "Error opening " + dialog.FileName);
+				MessageBox.Show(this, "The form could not be opened: " + exception.Message, TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
+				return;
+			}
+			_filePath = dialog.FileName;
+			_formControl_OnFormIsDirty(false);
+		}
+
+		private void Save_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			Save();
+		}
+
+		private void SaveAs_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			SaveAs();
+		}
+
+		private void _exitMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			Close();
+		}
+
+		private void Window_Closing(object sender, CancelEventArgs e)
+		{
+			e.Cancel = !ConfirmSaveChanges();
+		}
+
+		#endregion File
 
 		#region Edit
 

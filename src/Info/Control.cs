@@ -1,4 +1,7 @@
 namespace Telranor.Forms.Info {
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Security.Cryptography;
     using System.Windows;
     using System.Windows.Media;
     using System.Xml;
@@ -48,6 +51,58 @@ namespace Telranor.Forms.Info {
             switch (container.Type) {
                 case ContainerControl.Types.CheckBox:
                     return new CheckBox();
+                case ContainerControl.Types.ComboBox:
+                    return new ComboBox();
+                case ContainerControl.Types.DateTimePicker:
+                    return new DateTimePicker();
+                case ContainerControl.Types.EditBox:
+                    return new EditBox();
+                case ContainerControl.Types.Image:
+                    return new Image();
+                case ContainerControl.Types.Label:
+                    return new Label();
+                case ContainerControl.Types.Line:
+                    return new Line();
+                case ContainerControl.Types.ListBox:
+                    return new ListBox();
+                case ContainerControl.Types.RadioButton:
+                    return new RadioButton();
+                case ContainerControl.Types.Rectangle:
+                    return new Rectangle();
+                case ContainerControl.Types.TextBox:
+                    return new TextBox();
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// A new, empty object for a design element name, or null for a name that is no control.
+        /// </summary>
+        public static Control CreateFromXmlElementName(string elementName) {
+            switch (elementName) {
+                case CHECK_BOX_ELEMENT_NAME:
+                    return new CheckBox();
+                case COMBO_BOX_ELEMENT_NAME:
+                    return new ComboBox();
+                case DATE_TIME_PICKER_ELEMENT_NAME:
+                    return new DateTimePicker();
+                case EDIT_BOX_ELEMENT_NAME:
+                    return new EditBox();
+                case IMAGE_ELEMENT_NAME:
+                    return new Image();
+                case LABEL_ELEMENT_NAME:
+                    return new Label();
+                case LINE_ELEMENT_NAME:
+                    return new Line();
+                case LIST_BOX_ELEMENT_NAME:
+                    return new ListBox();
+                case RADIO_BUTTON_ELEMENT_NAME:
+                    return new RadioButton();
+                case RECTANGLE_ELEMENT_NAME:
+                    return new Rectangle();
+                case TEXT_BOX_ELEMENT_NAME:
+                    return new TextBox();
                 default:
                     return null;
             }
@@ -324,6 +379,236 @@ namespace Telranor.Forms.Info {
 
         protected void SetVisibilityExpression(ContainerControl control, string visibilityExpression) {
             control.VisibilityExpression = visibilityExpression;
+        }
+
+        protected bool GetIsRequired(XmlNode node) {
+            return _xmlReader.GetAttribute(node, "IsRequired", false);
+        }
+
+        protected bool GetIsRequired(ContainerControl control) {
+            return control.IsRequired;
+        }
+
+        protected void SetIsRequired(XmlNode node, bool isRequired) {
+            _xmlWriter.SetAttribute(node, "IsRequired", isRequired);
+        }
+
+        protected void SetIsRequired(ContainerControl control, bool isRequired) {
+            control.IsRequired = isRequired;
+        }
+
+        // GroupName: the radio group a radio button belongs to.
+        protected string GetGroupName(XmlNode node) {
+            return _xmlReader.GetAttribute(node, "GroupName", "");
+        }
+
+        protected string GetGroupName(ContainerControl control) {
+            return control.GroupName;
+        }
+
+        protected void SetGroupName(XmlNode node, string groupName) {
+            _xmlWriter.SetAttribute(node, "GroupName", groupName);
+        }
+
+        protected void SetGroupName(ContainerControl control, string groupName) {
+            control.GroupName = groupName;
+        }
+
+        // Format: an edit box's input format.
+        protected string GetFormat(XmlNode node) {
+            return _xmlReader.GetAttribute(node, "Format", "");
+        }
+
+        protected string GetFormat(ContainerControl control) {
+            return control.Format;
+        }
+
+        protected void SetFormat(XmlNode node, string format) {
+            _xmlWriter.SetAttribute(node, "Format", format);
+        }
+
+        protected void SetFormat(ContainerControl control, string format) {
+            control.Format = format;
+        }
+
+        // Items: a combo box's or list box's entries, held in one attribute as backtick triples.
+        protected List<ListItemBase> GetItems(XmlNode node) {
+            return ListItemBase.StringToList<ListItemBase>(_xmlReader.GetAttribute(node, "Items", ""));
+        }
+
+        protected List<ListItemBase> GetItems(ContainerControl control) {
+            return control.ComboBoxItems;
+        }
+
+        protected void SetItems(XmlNode node, List<ListItemBase> items) {
+            _xmlWriter.SetAttribute(node, "Items", ListItemBase.ListToString(items));
+        }
+
+        protected void SetItems(ContainerControl control, List<ListItemBase> items) {
+            control.ComboBoxItems = items;
+        }
+
+        protected Color GetTextColor(XmlNode node) {
+            return _xmlReader.GetAttribute(node, "TextColor", Colors.Black);
+        }
+
+        protected Color GetTextColor(ContainerControl control) {
+            return control.TextColor;
+        }
+
+        protected void SetTextColor(XmlNode node, Color color) {
+            _xmlWriter.SetAttribute(node, "TextColor", color);
+        }
+
+        protected void SetTextColor(ContainerControl control, Color color) {
+            control.TextColor = color;
+        }
+
+        protected Color GetLineColor(XmlNode node) {
+            return _xmlReader.GetAttribute(node, "LineColor", Colors.Black);
+        }
+
+        protected Color GetLineColor(ContainerControl control) {
+            return control.LineColor;
+        }
+
+        protected void SetLineColor(XmlNode node, Color color) {
+            _xmlWriter.SetAttribute(node, "LineColor", color);
+        }
+
+        protected void SetLineColor(ContainerControl control, Color color) {
+            control.LineColor = color;
+        }
+
+        protected double GetLineThickness(XmlNode node) {
+            return _xmlReader.GetAttribute(node, "LineThickness", 1.0);
+        }
+
+        protected double GetLineThickness(ContainerControl control) {
+            return control.LineThickness;
+        }
+
+        protected void SetLineThickness(XmlNode node, double lineThickness) {
+            _xmlWriter.SetAttribute(node, "LineThickness", lineThickness);
+        }
+
+        protected void SetLineThickness(ContainerControl control, double lineThickness) {
+            control.LineThickness = lineThickness;
+        }
+
+        protected LineStyle.Types GetLineStyleType(XmlNode node) {
+            return _xmlReader.GetAttribute(node, "LineStyleType", LineStyle.Types.Solid);
+        }
+
+        protected LineStyle.Types GetLineStyleType(ContainerControl control) {
+            return control.LineStyleType;
+        }
+
+        protected void SetLineStyleType(XmlNode node, LineStyle.Types lineStyleType) {
+            _xmlWriter.SetAttribute(node, "LineStyleType", lineStyleType);
+        }
+
+        protected void SetLineStyleType(ContainerControl control, LineStyle.Types lineStyleType) {
+            control.LineStyleType = lineStyleType;
+        }
+
+        protected int GetCornerRadius(XmlNode node) {
+            return _xmlReader.GetAttribute(node, "CornerRadius", 0);
+        }
+
+        protected int GetCornerRadius(ContainerControl control) {
+            return control.CornerRadius;
+        }
+
+        protected void SetCornerRadius(XmlNode node, int cornerRadius) {
+            _xmlWriter.SetAttribute(node, "CornerRadius", cornerRadius);
+        }
+
+        protected void SetCornerRadius(ContainerControl control, int cornerRadius) {
+            control.CornerRadius = cornerRadius;
+        }
+
+        // The line is drawn across the box, so the position must be set before the slope.
+        protected LineSlopes GetLineSlope(XmlNode node) {
+            return _xmlReader.GetAttribute(node, "LineSlope", LineSlopes.Rising);
+        }
+
+        protected LineSlopes GetLineSlope(ContainerControl control) {
+            return control.LineSlope;
+        }
+
+        protected void SetLineSlope(XmlNode node, LineSlopes lineSlope) {
+            _xmlWriter.SetAttribute(node, "LineSlope", lineSlope);
+        }
+
+        protected void SetLineSlope(ContainerControl control, LineSlopes lineSlope) {
+            control.LineSlope = lineSlope;
+        }
+
+        protected MobileKeyboard GetMobileKeyboard(XmlNode node) {
+            return _xmlReader.GetAttribute(node, "MobileKeyboard", MobileKeyboard.Default);
+        }
+
+        protected MobileKeyboard GetMobileKeyboard(ContainerControl control) {
+            return control.MobileKeyboard;
+        }
+
+        protected void SetMobileKeyboard(XmlNode node, MobileKeyboard mobileKeyboard) {
+            _xmlWriter.SetAttribute(node, "MobileKeyboard", mobileKeyboard);
+        }
+
+        protected void SetMobileKeyboard(ContainerControl control, MobileKeyboard mobileKeyboard) {
+            control.MobileKeyboard = mobileKeyboard;
+        }
+
+        protected string GetImagePath(XmlNode node) {
+            return _xmlReader.GetAttribute(node, "ImagePath", "");
+        }
+
+        protected string GetImagePath(ContainerControl control) {
+            return control.ImagePath;
+        }
+
+        protected void SetImagePath(XmlNode node, string imagePath) {
+            _xmlWriter.SetAttribute(node, "ImagePath", imagePath);
+        }
+
+        protected void SetImagePath(ContainerControl control, string imagePath) {
+            control.SetImagePath(imagePath, false);
+        }
+
+        // ImageData: the picture's file as base64, so the design keeps it when the file moves.
+        protected string GetImageData(XmlNode node) {
+            return _xmlReader.GetAttribute(node, "ImageData", "");
+        }
+
+        protected string GetImageData(ContainerControl control) {
+            return Conversion.FileToBase64(control.ImagePath);
+        }
+
+        protected void SetImageData(XmlNode node, string imageData) {
+            _xmlWriter.SetAttribute(node, "ImageData", imageData);
+        }
+
+        /// <summary>
+        /// Runs after SetImagePath. When the path's file is gone, the stored picture is written
+        /// under its original file name to a folder named after its content, and shown from there.
+        /// Same-named pictures of other designs keep their own files, and a copy already written
+        /// is reused rather than overwritten.
+        /// </summary>
+        protected void SetImageData(ContainerControl control, string imageData) {
+            if (File.Exists(control.ImagePath) || string.IsNullOrEmpty(imageData)) {
+                return;
+            }
+            byte[] bytes = System.Convert.FromBase64String(imageData);
+            string hash = System.BitConverter.ToString(SHA256.Create().ComputeHash(bytes)).Replace("-", "");
+            string folder = Path.Combine(Paths.GetDataDirectory(), "Images", hash);
+            string path = Path.Combine(folder, Path.GetFileName(control.ImagePath));
+            if (!File.Exists(path)) {
+                Directory.CreateDirectory(folder);
+                File.WriteAllBytes(path, bytes);
+            }
+            control.SetImagePath(path, false);
         }
     }
 }

@@ -48,5 +48,17 @@ namespace Telranor.Forms.Info {
         public VerticalAlignment GetAttribute(XmlNode node, string name, VerticalAlignment defaultValue) {
             return Conversion.StringToVerticalAlignment(GetValue(node, name), defaultValue);
         }
+
+        public LineStyle.Types GetAttribute(XmlNode node, string name, LineStyle.Types defaultValue) {
+            return Conversion.StringToLineStyle(GetValue(node, name), defaultValue);
+        }
+
+        public LineSlopes GetAttribute(XmlNode node, string name, LineSlopes defaultValue) {
+            return Conversion.StringToLineSlope(GetValue(node, name), defaultValue);
+        }
+
+        public MobileKeyboard GetAttribute(XmlNode node, string name, MobileKeyboard defaultValue) {
+            return Conversion.StringToMobileKeyboard(GetValue(node, name), defaultValue);
+        }
     }
 }

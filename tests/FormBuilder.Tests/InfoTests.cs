@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Xml;
 using Telranor.Forms.Info;
 using Xunit;
@@ -55,6 +56,47 @@ namespace Telranor.Forms.Tests
 			Assert.Equal(Defaults.TEMPLATE_REVISION, data.TemplateRevision);
 			Assert.Null(data.KeyValueString);
 			Assert.Empty(data.SaveEvents);
+		}
+
+		[Fact]
+		public void DesignFileKeepsFormAttributesAndPages()
+		{
+			var design = new Design
+			{
+				FormName = "Intake",
+				TemplateGuid = Guid.NewGuid(),
+				TemplateRevision = 3,
+				Author = "ann",
+				DateTimeCreated = new DateTime(2024, 5, 1, 10, 30, 0),
+				Pages = new List<Page>
+				{
+					new Page { Width = 768, Height = 1008, Controls = new List<Control>() },
+					new Page { Width = 612, Height = 792, Controls = new List<Control>() }
+				}
+			};
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+			try
+			{
+				design.Save(path);
+				Design read = Design.Load(path);
+
+				Assert.Equal("Intake", read.FormName);
+				Assert.Equal(design.TemplateGuid, read.TemplateGuid);
+				Assert.Equal(3, read.TemplateRevision);
+				Assert.Equal("ann", read.Author);
+				Assert.Equal(design.DateTimeCreated, read.DateTimeCreated);
+				Assert.Equal(new[] { 768.0, 612.0 }, read.Pages.ConvertAll(p => p.Width));
+				Assert.Equal(new[] { 1008.0, 792.0 }, read.Pages.ConvertAll(p => p.Height));
+				Assert.All(read.Pages, p => Assert.Empty(p.Controls));
+
+				// A file that holds some other XML is no design.
+				File.WriteAllText(path, "<Data />");
+				Assert.Throws<InvalidDataException>(() => Design.Load(path));
+			}
+			finally
+			{
+				File.Delete(path);
+			}
 		}
 	}
 }

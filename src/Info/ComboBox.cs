@@ -1,0 +1,114 @@
+namespace Telranor.Forms.Info {
+    using System.Collections.Generic;
+    using System.Xml;
+    using System.Windows.Media;
+    using System.Windows;
+
+    /// <summary>
+    /// Combo box settings, with its list items, that move between design XML and the live control.
+    /// All four directions cover the same fields.
+    /// </summary>
+    public class ComboBox : Control {
+        public bool IsRequired { get; set; }
+        public List<ListItemBase> Items { get; set; }
+        public Color TextColor { get; set; }
+        public Font Font { get; set; }
+        public HorizontalAlignment HorizontalTextAlignment { get; set; }
+        public VerticalAlignment VerticalTextAlignment { get; set; }
+        public Color BackgroundColor { get; set; }
+        public string LabelName { get; set; }
+
+        public ComboBox() : base() {
+            Type = Control.Types.ComboBox;
+            XmlElementName = COMBO_BOX_ELEMENT_NAME;
+        }
+
+        public override void ReadFromXml(Reader xmlReader, XmlNode node) {
+            _xmlReader = xmlReader;
+
+            Name = GetName(node);
+            Position = GetPosition(node);
+            TabOrder = GetTabOrder(node);
+            MobileOrder = GetMobileOrder(node);
+            ZIndex = GetZIndex(node);
+
+            // Properties.
+            IsRequired = GetIsRequired(node);
+            IsReadOnly = GetIsReadOnly(node);
+            Angle = GetAngle(node);
+            Items = GetItems(node);
+            TextColor = GetTextColor(node);
+            Font = GetFont(node);
+            HorizontalTextAlignment = GetHorizontalTextAlignment(node);
+            VerticalTextAlignment = GetVerticalTextAlignment(node);
+            BackgroundColor = GetBackgroundColor(node);
+            LabelName = GetLabelName(node);
+            VisibilityExpression = GetVisibilityExpression(node);
+        }
+
+        public override void ReadFromControl(ContainerControl control) {
+            Name = GetName(control);
+            Position = GetPosition(control);
+            TabOrder = GetTabOrder(control);
+            MobileOrder = GetMobileOrder(control);
+            ZIndex = GetZIndex(control);
+
+            // Properties.
+            IsRequired = GetIsRequired(control);
+            IsReadOnly = GetIsReadOnly(control);
+            Angle = GetAngle(control);
+            Items = GetItems(control);
+            TextColor = GetTextColor(control);
+            Font = GetFont(control);
+            HorizontalTextAlignment = GetHorizontalTextAlignment(control);
+            VerticalTextAlignment = GetVerticalTextAlignment(control);
+            BackgroundColor = GetBackgroundColor(control);
+            LabelName = GetLabelName(control);
+            VisibilityExpression = GetVisibilityExpression(control);
+        }
+
+        public override void WriteToXml(Writer xmlWriter, XmlNode node) {
+            _xmlWriter = xmlWriter;
+
+            SetName(node, Name);
+            SetPosition(node, Position);
+            SetTabOrder(node, TabOrder);
+            SetMobileOrder(node, MobileOrder);
+            SetZIndex(node, ZIndex);
+
+            // Properties.
+            SetIsRequired(node, IsRequired);
+            SetIsReadOnly(node, IsReadOnly);
+            SetAngle(node, Angle);
+            SetItems(node, Items);
+            SetTextColor(node, TextColor);
+            SetFont(node, Font);
+            SetHorizontalTextAlignment(node, HorizontalTextAlignment);
+            SetVerticalTextAlignment(node, VerticalTextAlignment);
+            SetBackgroundColor(node, BackgroundColor);
+            SetLabelName(node, LabelName);
+            SetVisibilityExpression(node, VisibilityExpression);
+        }
+
+        public override void ApplyToControl(ContainerControl control) {
+            SetName(control, Name);
+            SetPosition(control, Position);
+            SetTabOrder(control, TabOrder);
+            SetMobileOrder(control, MobileOrder);
+            SetZIndex(control, ZIndex);
+
+            // Properties.
+            SetIsRequired(control, IsRequired);
+            SetIsReadOnly(control, IsReadOnly);
+            SetAngle(control, Angle);
+            SetItems(control, Items);
+            SetTextColor(control, TextColor);
+            SetFont(control, Font);
+            SetHorizontalTextAlignment(control, HorizontalTextAlignment);
+            SetVerticalTextAlignment(control, VerticalTextAlignment);
+            SetBackgroundColor(control, BackgroundColor);
+            SetLabelName(control, LabelName);
+            SetVisibilityExpression(control, VisibilityExpression);
+        }
+    }
+}

@@ -347,6 +347,14 @@ namespace Telranor.Forms
 			new KeyValuePairViewerWindow(_formControl.Containers) { Owner = this }.ShowDialog();
 		}
 
+		/// <summary>
+		/// Not modal, so that the preview follows the containers as they move.
+		/// </summary>
+		private void _mobilePreviewMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			new Mobile.MobilePreviewWindow(_formControl) { Owner = this }.Show();
+		}
+
 		#endregion View
 
 		#region Tools

@@ -398,7 +398,7 @@ namespace Telranor.Forms
 		/// </summary>
 		public Color BackgroundColor
 		{
-			get { return Conversion.BrushToColor(Element is Rectangle rectangle ? rectangle.Fill : (Element as Control)?.Background ?? _contentBorder.Background); }
+			get { return Conversion.BrushToColor(Element is Rectangle rectangle ? rectangle.Fill : Element is Control control && !(Element is ToggleButton) ? control.Background : _contentBorder.Background); }
 			set
 			{
 				if (Element is Rectangle rectangle)

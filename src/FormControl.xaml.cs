@@ -439,6 +439,9 @@ namespace Telranor.Forms
 				AddContainer(container, topLeft);
 				previousContainer = containerGroupItem.Container;
 
+				// Named before it is selected, so the property panel shows the name.
+				AssignUniqueName(container, containerGroup);
+
 				if (location == ContainerGroupItem.RelativeLocations.Top)
 				{
 					PrimarySelectContainer(containerGroupItem.Container, false);
@@ -447,8 +450,6 @@ namespace Telranor.Forms
 				{
 					SecondarySelectContainer(containerGroupItem.Container);
 				}
-
-				AssignUniqueName(container, containerGroup);
 			}
 
 			_undoManager.AddCommand(_batchInsertCommand);
@@ -706,9 +707,9 @@ namespace Telranor.Forms
 
 		/// <summary>
 		/// Names that clean to empty become "Control". After that, numeric suffixes are added until
-		/// no other container has the name.
+		/// no other container has the name; the name of the container being renamed is not taken.
 		/// </summary>
-		public string GetUniqueContainerName(string requestedName)
+		public string GetUniqueContainerName(string requestedName, ContainerControl renamedContainer = null)
 		{
 			// Only Letters, Numbers & Underscores!
 			string containerName = ConvertToProperControlName(requestedName);
@@ -721,7 +722,7 @@ namespace Telranor.Forms
 
 			string name = containerName;
 			int index = 1;
-			while (GetContainerByName(name) != null)
+			while (Containers.Any(c => c != renamedContainer && c.FieldName == name))
 			{
 				name = containerName + index.ToString();
 				index++;

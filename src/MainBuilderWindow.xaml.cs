@@ -71,11 +71,15 @@ namespace Telranor.Forms
 			_formControl_OnFormIsDirty(true);
 		}
 
+		/// <summary>
+		/// The container's own name counts as free, so applying the same text again keeps it.
+		/// </summary>
 		private void _propertyControl_OnApplyNameProperty(ContainerControl container, string name)
 		{
-			if (name != container.FieldName)
+			string fieldName = _formControl.GetUniqueContainerName(name, container);
+			if (fieldName != container.FieldName)
 			{
-				container.FieldName = _formControl.GetUniqueContainerName(name);
+				container.FieldName = fieldName;
 			}
 		}
 
@@ -103,6 +107,15 @@ namespace Telranor.Forms
 		private void _verticalAlignmentButton_Click(object sender, RoutedEventArgs e)
 		{
 			_propertyControl.AlignText((VerticalAlignment)((FrameworkElement)sender).Tag);
+		}
+
+		/// <summary>
+		/// The form's containers take no focus, so the view around them does: the panel's box is
+		/// left (and applies its value), and the Edit commands and keys act on the form.
+		/// </summary>
+		private void _formControl_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+		{
+			_formScrollViewer.Focus();
 		}
 
 		#endregion Joins
@@ -384,12 +397,12 @@ namespace Telranor.Forms
 
 		/// <summary>
 		/// The arrow keys move the selection by one pixel, and with Shift resize the primary
-		/// selection. Keys typed into the property panel stay there.
+		/// selection. Keys typed into the property panel or an open menu stay there.
 		/// </summary>
 		private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
 		{
 			Vector offset = ArrowKeyOffset(e.Key);
-			if (offset.Length == 0 || _propertyControl.IsKeyboardFocusWithin || Keyboard.FocusedElement is TextBoxBase || !_formControl.SelectedContainers.Any(c => c.IsPrimarySelected))
+			if (offset.Length == 0 || _propertyControl.IsKeyboardFocusWithin || Keyboard.FocusedElement is TextBoxBase || Keyboard.FocusedElement is MenuItem || Keyboard.FocusedElement is MenuBase || !_formControl.SelectedContainers.Any(c => c.IsPrimarySelected))
 			{
 				return;
 			}

@@ -467,6 +467,8 @@ namespace Telranor.Forms
                     {
                         OnApplyNameProperty(container, _nameTextBox.Text);
                     }
+                    // The box shows the name the container was given.
+                    _nameTextBox.Text = container.FieldName;
 
                     break;
                 }

@@ -345,8 +345,14 @@ namespace Telranor.Forms.Info {
             _xmlWriter.SetAttribute(node, "BackgroundColor", color);
         }
 
+        /// <summary>
+        /// A colour the new control already shows is not set again, so a theme's background that
+        /// reads as Transparent (a combo box's gradient) is not painted over.
+        /// </summary>
         protected void SetBackgroundColor(ContainerControl control, Color color) {
-            control.BackgroundColor = color;
+            if (control.BackgroundColor != color) {
+                control.BackgroundColor = color;
+            }
         }
 
         protected string GetLabelName(XmlNode node) {

@@ -756,6 +756,17 @@ namespace Telranor.Forms
 			return rect.Contains(hitTestParameters.HitPoint) ? new PointHitTestResult(this, hitTestParameters.HitPoint) : null;
 		}
 
+		/// <summary>
+		/// WPF hit tests only inside the drawn bounds, so an unseen box HIT_MARGIN wider on each
+		/// side lets HitTestCore take the margin.
+		/// </summary>
+		protected override void OnRender(DrawingContext drawingContext)
+		{
+			Rect rect = new Rect(RenderSize);
+			rect.Inflate(HIT_MARGIN, HIT_MARGIN);
+			drawingContext.DrawRectangle(Brushes.Transparent, null, rect);
+		}
+
 		// A group places a control 6 pixels right of its label, or its items right below it.
 		private static bool IsJustLeftOf(Rect label, Rect control)
 		{
@@ -867,13 +878,18 @@ namespace Telranor.Forms
 		}
 
 		/// <summary>
-		/// A check box or radio button counts as empty while unchecked.
+		/// A check box counts as empty while unchecked, and a radio button while no button of its
+		/// group is checked.
 		/// </summary>
 		public bool Validate()
 		{
 			if (!_isRequired)
 			{
 				return true;
+			}
+			if (Element is RadioButton)
+			{
+				return _formControl.Containers.Any(c => c.Type == Types.RadioButton && c.GroupName == _groupName && c.IsChecked);
 			}
 			if (Element is ToggleButton toggleButton)
 			{

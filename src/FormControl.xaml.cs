@@ -687,6 +687,11 @@ namespace Telranor.Forms
 		public event ContainerHandler OnSelectionStateChanged;
 		void container_OnSelectionStateChanged(ContainerControl container)
 		{
+			// A container deselected from outside, as after an undo, is no longer the primary one.
+			if (container == _primarySelectedContainer && !container.IsPrimarySelected)
+			{
+				_primarySelectedContainer = null;
+			}
 			if (OnSelectionStateChanged != null)
 			{
 				OnSelectionStateChanged(container);

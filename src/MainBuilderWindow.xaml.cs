@@ -63,12 +63,15 @@ namespace Telranor.Forms
 
 		/// <summary>
 		/// The panel moves and resizes containers itself and hands on the undo step, so the form
-		/// has changed.
+		/// has changed when the step holds a change.
 		/// </summary>
 		private void _propertyControl_OnAddUndoCommand(Undo.ICommand command)
 		{
 			_formControl._undoManager.AddCommand(command);
-			_formControl_OnFormIsDirty(true);
+			if (command.Count > 0)
+			{
+				_formControl_OnFormIsDirty(true);
+			}
 		}
 
 		/// <summary>
@@ -219,6 +222,9 @@ namespace Telranor.Forms
 			{
 				_logger.Error(exception, "Error opening " + dialog.FileName);
 				MessageBox.Show(this, "The form could not be opened: " + exception.Message, TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
+				// The form may be half replaced, so a save must not write over the file open before.
+				_filePath = null;
+				_formControl_OnFormIsDirty(_isDirty);
 				return;
 			}
 			_filePath = dialog.FileName;
@@ -257,6 +263,7 @@ namespace Telranor.Forms
 		private void Undo_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			_formControl._undoManager.Undo();
+			DeselectRemovedContainers();
 			_formControl_OnFormIsDirty(true);
 		}
 
@@ -268,7 +275,21 @@ namespace Telranor.Forms
 		private void Redo_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			_formControl._undoManager.Redo();
+			DeselectRemovedContainers();
 			_formControl_OnFormIsDirty(true);
+		}
+
+		/// <summary>
+		/// Undo and redo can take selected containers off the form; as after a delete, the panel
+		/// lets them go, and they come back unselected.
+		/// </summary>
+		private void DeselectRemovedContainers()
+		{
+			foreach (ContainerControl container in _propertyControl._selectedContainers.Where(c => c.Parent == null).ToList())
+			{
+				container.SelectionState = SelectionStates.Unselected;
+				_propertyControl.OnDeletedContainer(container);
+			}
 		}
 
 		private void Copy_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -835,6 +835,8 @@ namespace Telranor.Forms
 
 		public void DeleteAllContainers()
 		{
+			_batchDeleteCommand = new BatchCommand();
+
 			for (int i = (_canvas.Children.Count - 1); i >= 0; i--)
 			{
 				ContainerControl container = _canvas.Children[i] as ContainerControl;
@@ -843,6 +845,8 @@ namespace Telranor.Forms
 					DeleteContainer(container);
 				}
 			}
+
+			_undoManager.AddCommand(_batchDeleteCommand);
 		}
 
 		/// <summary>
@@ -2201,6 +2205,8 @@ namespace Telranor.Forms
 				List<Telranor.Forms.Info.Control> containerInfos = JsonConvert.DeserializeObject<List<Telranor.Forms.Info.Control>>(clipboardText, settings);
 
 				DeselectAllContainers();
+				// The pasted containers are undone together, as one step.
+				_batchInsertCommand = new BatchCommand();
 				foreach (Telranor.Forms.Info.Control containerInfo in containerInfos)
 				{
 					ContainerControl container = _containerFactory.CreateContainer(containerInfo);
@@ -2214,6 +2220,8 @@ namespace Telranor.Forms
 					AddContainer(container);
 					SecondarySelectContainer(container);
 				}
+				_undoManager.AddCommand(_batchInsertCommand);
+				_batchInsertCommand = null;
 			}
 			catch (Exception exception)
 			{

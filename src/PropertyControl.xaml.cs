@@ -494,14 +494,14 @@ namespace Telranor.Forms
 
         private void _tabOrderSpinner_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
 		{
-            if (!_enableApplyingSettings)
+            if (!_enableApplyingSettings || _tabOrderSpinner.Value == null)
             {
                 return;
             }
 
             foreach (ContainerControl container in _selectedContainers)
 			{
-				// The spinner's nullable value is cast. Tab order, and the other multi-container
+				// A cleared spinner (null) changes nothing. Tab order, and the other multi-container
 				// edits below, are written to every selected container, not only the primary one.
 				container.TabOrder = (int)_tabOrderSpinner.Value;
 			}
@@ -784,7 +784,7 @@ namespace Telranor.Forms
 
 		private void _lineThicknessSpinner_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
 		{
-            if (!_enableApplyingSettings)
+            if (!_enableApplyingSettings || _lineThicknessSpinner.Value == null)
             {
                 return;
             }
@@ -812,7 +812,7 @@ namespace Telranor.Forms
 
 		private void _cornerRadiusSpinner_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
 		{
-            if (!_enableApplyingSettings)
+            if (!_enableApplyingSettings || _cornerRadiusSpinner.Value == null)
             {
                 return;
             }
@@ -825,7 +825,7 @@ namespace Telranor.Forms
 
 		private void _angleSpinner_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
 		{
-            if (!_enableApplyingSettings)
+            if (!_enableApplyingSettings || _angleSpinner.Value == null)
             {
                 return;
             }
@@ -943,7 +943,7 @@ namespace Telranor.Forms
 
 		private void _fontSizeSpinner_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
 		{
-            if (!_enableApplyingSettings)
+            if (!_enableApplyingSettings || _fontSizeSpinner.Value == null)
             {
                 return;
             }

@@ -209,6 +209,7 @@ namespace Telranor.Forms
 		/// ActualHeight 96 and a line height of 16, six lines fit, so typing into a seventh line
 		/// removes trailing characters. Assigning Text raises TextChanged again, so this handler
 		/// re-enters while trimming. LineCount is -1 before layout, and then nothing is trimmed.
+		/// Trimming stops at an empty box, which still counts one line in a box too low for one.
 		/// </summary>
 		void TextBoxTextChanged(object sender, TextChangedEventArgs e)
 		{
@@ -229,7 +230,7 @@ namespace Telranor.Forms
 			}
 
 			//Note: Newlines count towards the textbox text length.
-			while (textBox.LineCount > visibleLines)
+			while (textBox.LineCount > visibleLines && textBox.Text.Length > 0)
 			{
 				//Remove the last character until the textbox fits.
 				if (textBox.Text.Length > 0)

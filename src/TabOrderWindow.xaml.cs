@@ -243,7 +243,7 @@ namespace Telranor.Forms
         {
             foreach (ContainerControl container in containers)
             {
-                if (container.GroupName == groupName && !_tabContainers.Contains(container))
+                if (container.Type == ContainerControl.Types.RadioButton && container.GroupName == groupName && !_tabContainers.Contains(container))
                 {
                     _tabContainers.Add(container);
                 }

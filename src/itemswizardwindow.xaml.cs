@@ -65,8 +65,9 @@ namespace Telranor.Forms
 
         private void _itemListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // Only a single selection shows its text: setting the box renames every selected item.
             var selectedItem = _itemListBox.SelectedItem as Item;
-            if (selectedItem != null)
+            if (selectedItem != null && _itemListBox.SelectedItems.Count == 1)
             {
                 _itemTextBox.Text = selectedItem.Text;
             }

@@ -52,11 +52,12 @@ namespace Telranor.Forms.Info {
         }
 
         /// <summary>
-        /// Only the data Guid and save events are pushed to the form. Template Guid, revision and
-        /// key values are not applied here.
+        /// Only the data Guid, key values and save events are pushed to the form. Template Guid and
+        /// revision are not applied here.
         /// </summary>
         public void ApplyToControl(FormControl form) {
             SetDataGuid(form, Guid);
+            SetKeyValueString(form, KeyValueString);
             SetSaveEvents(form, SaveEvents);
         }
 

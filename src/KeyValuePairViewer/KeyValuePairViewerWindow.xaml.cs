@@ -12,9 +12,9 @@ namespace Telranor.Forms.KeyValuePairViewer {
         /// </summary>
         public ObservableCollection<ExpressionInfo> ExpressionInfos { get; } = new ObservableCollection<ExpressionInfo>();
         /// <summary>
-        /// Assigned once in the constructor; the grid binds to it through the DataContext.
+        /// Filled in the constructor; the grid binds to it through the DataContext.
         /// </summary>
-        public ObservableCollection<KeyInfo> KeyInfos { get; }
+        public ObservableCollection<KeyInfo> KeyInfos { get; } = new ObservableCollection<KeyInfo>();
 
         public KeyValuePairViewerWindow(IEnumerable<ContainerControl> containers) {
             // We must initialize the component first so our control references are
@@ -77,9 +77,10 @@ namespace Telranor.Forms.KeyValuePairViewer {
                   ControlNames = string.Join(",", group)
               });
 
-            // Convert to an ObservableCollection and sort by KeyName.
-            KeyInfos = new ObservableCollection<KeyInfo>(
-                keysGrouped.OrderBy(k => k.KeyName));
+            // Add to the bound collection, sorted by KeyName.
+            foreach (var keyInfo in keysGrouped.OrderBy(k => k.KeyName)) {
+                KeyInfos.Add(keyInfo);
+            }
 
             // Extract all control expressions.
             foreach (var control in containers) {

@@ -117,9 +117,11 @@ namespace Telranor.Forms
         {
             try
             {
-                var bitmap = new System.Drawing.Bitmap(path);
-                var converter = TypeDescriptor.GetConverter(typeof (System.Drawing.Bitmap));
-                return Convert.ToBase64String((byte[]) converter.ConvertTo(bitmap, typeof (byte[])));
+                using (var bitmap = new System.Drawing.Bitmap(path))
+                {
+                    var converter = TypeDescriptor.GetConverter(typeof (System.Drawing.Bitmap));
+                    return Convert.ToBase64String((byte[]) converter.ConvertTo(bitmap, typeof (byte[])));
+                }
             }
             catch (Exception)
             {

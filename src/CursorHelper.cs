@@ -39,7 +39,11 @@ namespace Telranor.Forms
 		static Cursor GetCursor(string resourceName)
 		{
 			// Loaded as an application resource from the Resources/Cursors folder.
-			return new Cursor(Application.GetResourceStream(new System.Uri("\\Resources\\Cursors\\" + resourceName, System.UriKind.Relative)).Stream);
+			// The cursor reads the whole stream when it is made, so the stream is closed after.
+			using (System.IO.Stream stream = Application.GetResourceStream(new System.Uri("\\Resources\\Cursors\\" + resourceName, System.UriKind.Relative)).Stream)
+			{
+				return new Cursor(stream);
+			}
 		}
 	}
 }
